@@ -189,9 +189,9 @@ namespace Evrerel.Core.Common.Message
             var success = 0;
             if (!string.IsNullOrEmpty(token))
             {
-                // The remark endpoint is fixed here rather than taken from WechatSetting, and it
-                // runs even when Enable is false.
-                var memoUrl = string.Format("https://api.weixin.qq.com/cgi-bin/user/info/updateremark?access_token={0}", token);
+                // UpdateRemarkUrl must hold a "{0}" placeholder for the access token; this runs
+                // even when Enable is false.
+                var memoUrl = string.Format(_wechatSetting.UpdateRemarkUrl, token);
                 if (openIdAndMemo?.Count > 0)
                 {
                     foreach (var u in openIdAndMemo)
@@ -228,5 +228,9 @@ namespace Evrerel.Core.Common.Message
         public bool Queue { get; set; }
         public string TokenUrl { get; set; }
         public string SendTemplateUrl { get; set; }
+        /// <summary>
+        /// Remark update endpoint with a "{0}" placeholder for the access token.
+        /// </summary>
+        public string UpdateRemarkUrl { get; set; } = "https://api.weixin.qq.com/cgi-bin/user/info/updateremark?access_token={0}";
     }
 }
