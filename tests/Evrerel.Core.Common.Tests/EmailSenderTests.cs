@@ -53,6 +53,8 @@ namespace Evrerel.Core.Common.Tests
             {
                 await CreateSender().SendAsync("a@example.com; ,b@example.com,", "Subject", "Body",
                     new[] { file, file + ".missing" }, "c@example.com", "d@example.com");
+                // The attachment's file is released once the send completes.
+                File.Open(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
             }
             finally
             {
@@ -85,9 +87,10 @@ namespace Evrerel.Core.Common.Tests
         {
             var sender = CreateSender();
 
-            var ex = await Assert.ThrowsAsync<AggregateException>(() => sender.SendEmailAsync("", "Subject", "Body"));
+            var task = sender.SendEmailAsync("", "Subject", "Body");
+            var ex = await Assert.ThrowsAsync<Exception>(() => task);
 
-            Assert.Equal("To user cannot empty.", ex.InnerException.Message);
+            Assert.Equal("To user cannot empty.", ex.Message);
             Assert.Equal(0, _server.ReceivedEmailCount);
         }
 

@@ -28,15 +28,15 @@ namespace Evrerel.Core.Common.Message
             // When Enable is false nothing is sent and the call still completes, so callers cannot
             // tell a skipped mail from a sent one.
             if (_emailSettings.Enable)
-                Execute(email, subject, message, null, "", "").Wait();
+                return Execute(email, subject, message, null, "", "");
             return Task.FromResult(0);
         }
         public Task SendAsync(string to, string subject, string message, string[] attachmentPaths = null, string cc = "",string bcc = "")
         {
-            // Same switch and blocking wait as SendEmailAsync; attachments, CC and BCC are passed
-            // through unchanged.
+            // Same switch as SendEmailAsync, returning the send's own task; attachments, CC and BCC
+            // are passed through unchanged.
             if (_emailSettings.Enable)
-                Execute(to, subject, message, attachmentPaths,cc,bcc).Wait();
+                return Execute(to, subject, message, attachmentPaths,cc,bcc);
 
             return Task.FromResult(0);
         }
@@ -47,7 +47,7 @@ namespace Evrerel.Core.Common.Message
         /// </summary>
         public async Task Execute(string to, string subject, string message, string[] attachmentPaths = null, string cc = "",string bcc = "")
         {
-            var mail = new MailMessage();
+            using var mail = new MailMessage();
             // DisplayName only changes the shown name; Email must still hold a valid address or
             // MailAddress throws.
             if (!string.IsNullOrEmpty(_emailSettings.DisplayName))
