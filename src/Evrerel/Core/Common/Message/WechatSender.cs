@@ -28,14 +28,12 @@ namespace Evrerel.Core.Common.Message
         {
             var tokenUrl = _wechatSetting.TokenUrl;
             var tokenResult = await _httpClient.HttpAuthPostAsync<string>(tokenUrl, "");
-            var token = "";
 
             if (string.IsNullOrEmpty(tokenResult))
             {
                 throw new Exception($"Wechat token is empty.");
             }
-            token = JsonSerializer.Deserialize<string>(tokenResult);
-            return token;
+            return JsonSerializer.Deserialize<string>(tokenResult);
         }
 
         /// <summary>
@@ -64,7 +62,7 @@ namespace Evrerel.Core.Common.Message
                     {
                         // A duplicate key with "first" or "remark" is impossible here, since
                         // keyword names always carry a number.
-                        messages.Add(string.Format("keyword") + k.Key, k.Value);
+                        messages.Add("keyword" + k.Key, k.Value);
                     }
                 }
                 if (remark != null)
@@ -89,8 +87,8 @@ namespace Evrerel.Core.Common.Message
                     var resultObj = JsonSerializer.Deserialize<Dictionary<string, object>>(result);
                     // Success only when errmsg equals "ok" ignoring case; a missing errmsg key
                     // throws KeyNotFoundException.
-                    string isOk = (resultObj["errmsg"] == null ? "" : resultObj["errmsg"].ToString());
-                    return isOk.ToLower() == "ok" ? true : false;
+                    string errmsg = (resultObj["errmsg"] == null ? "" : resultObj["errmsg"].ToString());
+                    return errmsg.ToLower() == "ok";
                 }
                 else
                 {
@@ -131,8 +129,8 @@ namespace Evrerel.Core.Common.Message
                         var resultObj = JsonSerializer.Deserialize<Dictionary<string, object>>(result);
 
                         // A null errmsg throws here and ends in the catch, returning false.
-                        var isOk = resultObj["errmsg"].ToString();
-                        var success = isOk.ToLower() == "ok" ? true : false;
+                        var errmsg = resultObj["errmsg"].ToString();
+                        var success = errmsg.ToLower() == "ok";
                         if (!success)
                         {
                             _logger.LogError("Wechat send message error:" + result);
